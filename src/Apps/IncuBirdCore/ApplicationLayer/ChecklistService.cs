@@ -1,0 +1,74 @@
+using System.Collections.Generic;
+using System.Linq;
+using IncuBird.Infrastructure.Repositories;
+using IncuBird.Domain.Model;
+using IncuBird.Infrastructure;
+
+namespace IncuBird.ApplicationLayer
+{
+	public class ChecklistService : ApplicationServiceBase
+	{
+        public void AddItemTemplate(UserChecklistItemTemplate template1)
+        {
+            using (var session = SessionHelper.OpenSession())
+            {
+                template1.Validate();
+                var repo = RepositoryFactory.GetRepository<IUserChecklistItemTemplateRepository, UserChecklistItemTemplate>(session);
+                repo.Add(template1);
+                session.Commit();
+            }
+        }
+
+        public void DeleteItemTemplate(UserChecklistItemTemplate template1)
+        {
+            using (var session = SessionHelper.OpenSession())
+            {
+                var repo = RepositoryFactory.GetRepository<IUserChecklistItemTemplateRepository, UserChecklistItemTemplate>(session);
+                var template = repo.FindAll().SingleOrDefault(p => p.Id == template1.Id);
+                repo.Remove(template);
+                session.Commit();
+            }
+        }
+
+        public void UpdateItemTemplate(UserChecklistItemTemplate template1)
+        {
+            using (var session = SessionHelper.OpenSession())
+            {
+                template1.Validate();
+                var repo = RepositoryFactory.GetRepository<IUserChecklistItemTemplateRepository, UserChecklistItemTemplate>(session);
+                repo.Update(template1);
+                session.Commit();
+            }
+        }
+
+        public List<UserChecklistItemTemplate> GetAllTemplates()
+        {
+            using (var session = SessionHelper.OpenSession())
+            {
+                var repo = RepositoryFactory.GetRepository<IUserChecklistItemTemplateRepository, UserChecklistItemTemplate>(session);
+                return repo.FindAll().ToList();
+            }
+        }
+
+        public void AddUserChecklist(UserChecklist checklist)
+        {
+            using (var session = SessionHelper.OpenSession())
+            {
+                checklist.Validate();
+                checklist.MakeParent();
+                var repo = RepositoryFactory.GetRepository<IUserChecklistRepository, UserChecklist>(session);
+                repo.Add(checklist);
+                session.Commit();
+            }
+        }
+
+        public List<UserChecklist> GetChecklistsForUser(string user)
+        {
+            using (var session = SessionHelper.OpenSession())
+            {
+                var repo = RepositoryFactory.GetRepository<IUserChecklistRepository, UserChecklist>(session);
+                return repo.FindAll().Where(c => c.CreatedBy == user).ToList();
+            }
+        }
+	}
+}

@@ -1,0 +1,101 @@
+using System;
+using IncuBird.Infrastructure;
+using IncuBird.Infrastructure.Repositories;
+using IncuBird.Domain.Model;
+using System.Globalization;
+using IncuBird.Infrastructure.Email.HTML;
+
+namespace IncuBird.ApplicationLayer
+{
+	public class ShiftService
+    {
+        public void SendShiftReport(SystemUser user)
+        {
+            var data = BuildShiftReport(user);
+        }
+
+        private string BuildShiftReport(SystemUser user)
+        {
+            var htmlDoc = new Infrastructure.Email.HTML.HtmlDocument();
+            htmlDoc.AddHeaderText(BuildEmailHeader(user));
+            htmlDoc.AddBody(BuildEmailBodyForBirds(user));
+            htmlDoc.AddBody(BuildEmailBodyForChecklist(user));
+            return htmlDoc.ToString ();
+        }
+
+        private string BuildEmailHeader(SystemUser user)
+        {
+            var htmlDoc = new Infrastructure.Email.HTML.HtmlDocument();
+
+            var header = new HtmlRow() { RowBackColor = HtmlRow.RowBackColorEnum.Gray };
+            header.AddHeader("Shift Details");
+            htmlDoc.AddRow(header);
+
+            var row = new HtmlRow();
+            row.AddColumn(string.Format("User: {0}", user.Name));
+            htmlDoc.AddRow(row);
+
+            var row2 = new HtmlRow();
+            row2.AddColumn(string.Format("Shift Start: {0}", user.GetLastShift() == null ? "Unknown" : user.GetLastShift().StartTime.ToString(CultureInfo.InvariantCulture)));
+            htmlDoc.AddRow(row2);
+
+            var row3 = new HtmlRow();
+            if (user.GetLastShift() != null && user.GetLastShift().EndTime.HasValue)
+                row3.AddColumn(string.Format("Shift End: {0}", user.GetLastShift() == null ? "Unknown" : user.GetLastShift().EndTime.Value.ToString(CultureInfo.InvariantCulture)));
+
+            htmlDoc.AddRow(row3);
+
+            return htmlDoc.ToString();
+        }
+
+        private string BuildEmailBodyForBirds(SystemUser user)
+        {
+            var htmlDoc = new Infrastructure.Email.HTML.HtmlDocument();
+
+            var header = new HtmlRow() { RowBackColor = HtmlRow.RowBackColorEnum.Gray };
+            header.AddHeader("Birds");
+            header.AddColumn("Ring number", "Parents cage number ","Sub species","Weight","Weight gained in shift","Weight gained in last 7 days");
+            htmlDoc.AddRow(header);
+
+            var birdService = new BirdService();
+            foreach (var bird in birdService.GetAllActiveBirds())
+            {
+
+                var weightGainedInShift = bird.GetWeightGainedForPeriod(user.GetLastShift().StartTime,user.GetLastShift().EndTime.Value);
+                var weightGained7Days = bird.GetWeightGainedForPeriod(DateTime.Now.AddDays(-7), user.GetLastShift().EndTime.Value);
+
+                var row = new HtmlRow();
+                row.AddColumn(bird.RingNumber, bird.ParentsCageNumber.ToString(), bird.SubSpecies.SubSpeciesDescription, bird.LastFeeding == null ? "0" : bird.LastFeeding.Weight.ToString(), weightGainedInShift.ToString(), weightGained7Days.ToString());
+                htmlDoc.AddRow(row);
+            }
+
+            return htmlDoc.ToString();
+        }
+
+        private string BuildEmailBodyForChecklist(SystemUser user)
+        {
+            var htmlDoc = new Infrastructure.Email.HTML.HtmlDocument();
+
+            var header = new HtmlRow() { RowBackColor = HtmlRow.RowBackColorEnum.Gray };
+            var newShiftName = user.GetLastCheckList() == null || string.IsNullOrEmpty(user.GetLastCheckList().NewShiftUserName) ? "New shift did not confirm the checklist" : user.GetLastCheckList().NewShiftUserName;
+            var title = string.Format("Checklist </br>New Shift: {0}", newShiftName);
+            header.AddHeader(title);
+            header.AddColumn("Question", "Answer");
+            htmlDoc.AddRow(header);
+
+            if (user.GetLastCheckList () == null)
+            {
+                return htmlDoc.ToString();
+            }
+
+           foreach (var birdService in user.GetLastCheckList().UserChecklistItems)
+            {
+                var row = new HtmlRow();
+                row.AddColumn(birdService.Question, birdService.ToString());
+                htmlDoc.AddRow(row);
+            }
+
+           return htmlDoc.ToString();
+        }
+	}
+}

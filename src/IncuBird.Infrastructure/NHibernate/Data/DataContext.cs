@@ -1,0 +1,11 @@
+#region using directives
+#endregion
+
+
+namespace IncuBird.Infrastructure.NHibernate.Data {
+  public class DataContext {
+    public DataContext() {
+    }
+
+  }
+}

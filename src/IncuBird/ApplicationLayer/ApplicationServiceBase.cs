@@ -1,0 +1,31 @@
+using IncuBird.Infrastructure;
+using IncuBird.Infrastructure.Data;
+
+namespace IncuBird.ApplicationLayer
+{
+    public class ApplicationServiceBase
+    {
+        private static DatabaseSession _Session;
+        public DatabaseSession Session
+        {
+            get
+            {
+                if (_Session == null || !_Session.HibernateSession.IsOpen)
+                {
+                    _Session = GetSession();
+                }
+                return _Session;
+            }
+            set
+            {
+                _Session = value;
+            }
+        }
+
+        DatabaseSession GetSession()
+        {
+            DatabaseSession session = SessionHelper.OpenSession();
+            return session;
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using IncuBird.ApplicationLayer;
+using IncuBird.Domain.Model;
+using IncuBird.Infrastructure.Data;
+using IncuBird.Infrastructure.Repositories;
+using IncuBird.Infrastructure.Cryptography;
+
+
+namespace IncuBird.ApplicationLayer
+{
+    public class AuthenticateUserService
+    {
+        public SystemUser AuthenticateUser(string userName, string password)
+        {
+            SystemUser user = UserService.Authenticate(userName, password);
+            return user;
+        }
+
+        public SystemUser GetUserProfile(string userName)
+        {
+            return UserService.GetUserProfile(userName);
+        }
+    }
+}
