@@ -70,6 +70,16 @@ namespace IncuBird.Infrastructure.Repositories {
 
       return birdCount;
     } //GetTotalBirdCountInIncubator
+
+    public Bird GetBirdByRingNumber(
+      string ringNumber) {
+      return GetAllBirds().FirstOrDefault(b => b.RingNumber == ringNumber);
+    }
+
+    public Bird GetBirdById(
+      int birdId) {
+      return GetAllBirds().FirstOrDefault(b => b.BirdId == birdId);
+    }
     #endregion
 
   } //BirdMockRepository

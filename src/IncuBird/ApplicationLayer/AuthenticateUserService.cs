@@ -2,7 +2,6 @@ using IncuBird.ApplicationLayer;
 using IncuBird.Domain.Model;
 using IncuBird.Infrastructure.Data;
 using IncuBird.Infrastructure.Repositories;
-using IncuBird.Infrastructure.Cryptography;
 
 
 namespace IncuBird.ApplicationLayer

@@ -136,7 +136,7 @@ namespace IncuBird.ApplicationLayer
                     notificationRepository.Update(notiInstance);
                 }
 
-                if(noti.ExpirationPeriod == Alert.AlertExpirationPeriod.DayOnce
+                if(noti.ExpirationPeriod == Alert.AlertExpirationPeriod.Daily
                     && !notificationRepository.HasNotifiedRecentlyForBird(Convert.ToInt32(noti.BirdId), noti.Type, DateTime.Now.AddHours(-24)))
                 {
                     notificationRepository.Add(noti);

@@ -178,7 +178,7 @@ namespace IncuBird.ApplicationLayer
                     repo.Update(alert);
                 }
 
-                if (noti.ExpirationPeriod == Alert.AlertExpirationPeriod.OneDay && (!repo.HasNotifiedRecentlyForIncubator(Convert.ToInt32(noti.IncubatorId), noti.Type, DateTime.Now.AddHours(-24))))
+                if (noti.ExpirationPeriod == Alert.AlertExpirationPeriod.Daily && (!repo.HasNotifiedRecentlyForIncubator(Convert.ToInt32(noti.IncubatorId), noti.Type, DateTime.Now.AddHours(-24))))
                 {
                     repo.Add(noti);
                 }

@@ -1,11 +1,8 @@
 using System;
 using System.ComponentModel.DataAnnotations;
-using IncuBird.Domain.Repositories;
 using IncuBird.Domain.Services;
 using IncuBird.Infrastructure;
 using IncuBird.Infrastructure.Base;
-using IncuBird.Infrastructure.Configuration;
-using IncuBird.Infrastructure.Enums;
 using IncuBird.Infrastructure.Exceptions;
 using NHibernate.Proxy;
 

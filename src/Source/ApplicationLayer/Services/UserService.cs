@@ -254,7 +254,7 @@ namespace IncuBird.ApplicationLayer
                     repository.Update(notification);
                 }
 
-                if(n.ExpirationPeriod == Alert.AlertExpirationPeriod.OpenEndedInterval && !repository.HasNotifiedRecentlyForUser(Convert.ToInt32(n.UserId), n.Type, DateTime.Now.AddHours(-24)))
+                if(n.ExpirationPeriod == Alert.AlertExpirationPeriod.Daily && !repository.HasNotifiedRecentlyForUser(Convert.ToInt32(n.UserId), n.Type, DateTime.Now.AddHours(-24)))
                 {
                     repository.Add(n);
                 }

@@ -12,7 +12,7 @@ namespace IncuBird.Infrastructure.Base
         private DateTime createdDate;
         private string modifiedBy;
         private DateTime modifiedDate;
-        public abstract void Validate();
+        public virtual void Validate() { }
 
         public virtual object Id
         {

@@ -4,10 +4,8 @@ using System.Runtime.Serialization;
 using System.ServiceModel.DomainServices.Server;
 using IncuBird.Domain.Model.Temperature;
 using IncuBird.Domain.Services;
-using IncuBird.Domain.Utility;
 using IncuBird.Infrastructure;
 using IncuBird.Infrastructure.Base;
-using IncuBird.Infrastructure.Security;
 
 namespace IncuBird.Domain.Model
 {

@@ -2,7 +2,6 @@ using System.ComponentModel.DataAnnotations;
 using IncuBird.Infrastructure;
 using IncuBird.Infrastructure.Base;
 using IncuBird.Domain.Services;
-using IncuBird.Domain.Utility;
 
 namespace IncuBird.Domain.Model
 {

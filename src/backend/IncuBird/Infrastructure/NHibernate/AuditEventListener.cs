@@ -27,6 +27,11 @@ namespace IncuBird.Infrastructure.NHibernate
             return false;
         }
 
+        public System.Threading.Tasks.Task<bool> OnPreInsertAsync(PreInsertEvent @event, CancellationToken cancellationToken)
+        {
+            return System.Threading.Tasks.Task.FromResult(OnPreInsert(@event));
+        }
+
         #endregion
 
         #region IPreUpdateEventListener implementation
@@ -42,6 +47,11 @@ namespace IncuBird.Infrastructure.NHibernate
             audit.ModifiedDate = date;
             audit.ModifiedBy = user;
             return false;
+        }
+
+        public System.Threading.Tasks.Task<bool> OnPreUpdateAsync(PreUpdateEvent @event, CancellationToken cancellationToken)
+        {
+            return System.Threading.Tasks.Task.FromResult(OnPreUpdate(@event));
         }
 
         #endregion

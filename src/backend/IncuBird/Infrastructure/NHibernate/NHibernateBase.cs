@@ -7,7 +7,7 @@ namespace IncuBird.Infrastructure.NHibernate
     {
         protected ISession Session { get; set; }
 
-        public NHibernateBase(Data.DatabaseSession session)
+        public NHibernateBase(IncuBird.Infrastructure.Data.DatabaseSession session)
         {
             Session = session.HibernateSession;
         }

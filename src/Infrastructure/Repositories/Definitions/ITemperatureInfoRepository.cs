@@ -1,0 +1,7 @@
+using IncuBird.Domain.Model.Temperature;
+namespace IncuBird.Infrastructure.Repositories
+{
+    public interface ITemperatureInfoRepository : IRepository<TemperatureInfo>
+    {
+    }
+}
