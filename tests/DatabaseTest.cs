@@ -6,6 +6,8 @@ using System.Threading;
 using IncuBird.ApplicationLayer;
 using IncuBird.Domain.Model;
 using IncuBird.Infrastructure;
+using IncuBird.Infrastructure.Base;
+using IncuBird.Infrastructure.Repositories;
 
 namespace IncuBird.Tests
 {
@@ -38,6 +40,14 @@ namespace IncuBird.Tests
             {
                 session.HibernateSession.CreateSQLQuery(statement).ExecuteUpdate();
                 session.Commit();
+            }
+        }
+
+        protected static IList<T> Stored<TRepository, T>() where TRepository : class, IRepository<T> where T : EntityBase
+        {
+            using (var session = SessionHelper.OpenSession())
+            {
+                return RepositoryFactory.GetRepository<TRepository, T>(session).FindAll();
             }
         }
 

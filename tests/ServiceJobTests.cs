@@ -4,6 +4,7 @@ using IncuBird.ApplicationLayer;
 using IncuBird.Domain.Model;
 using IncuBird.Domain.Model.Temperature;
 using IncuBird.Infrastructure.Exceptions;
+using IncuBird.Infrastructure.Repositories;
 using ValidationException = IncuBird.Infrastructure.Exceptions.ValidationException;
 using Xunit;
 
@@ -163,6 +164,8 @@ namespace IncuBird.Tests
             var service = new ChecklistService();
             service.AddItemTemplate(new UserChecklistItemTemplate { Question = "Rollers checked?" });
             Assert.ThrowsAny<System.ComponentModel.DataAnnotations.ValidationException>(() => service.AddItemTemplate(new UserChecklistItemTemplate { Question = "Rollers checked?" }));
+            service.AddItemTemplate(new UserChecklistItemTemplate { Question = "Lights off?" });
+            service.DeleteItemTemplate(service.GetAllTemplates().Single(t => t.Question == "Lights off?"));
             var template = service.GetAllTemplates().Single();
             template.Question = "Rollers and water checked?";
             service.UpdateItemTemplate(template);
@@ -192,22 +195,13 @@ namespace IncuBird.Tests
 
             service.BuildIncubatorNotifications();
             service.BuildIncubatorNotifications();
-            var alert = Assert.Single(AlertsOfType(Alert.AlertTypeEnum.PutInSolidFood));
+            var alert = Assert.Single(Stored<IAlertRepository, Alert>(), a => a.Type == Alert.AlertTypeEnum.PutInSolidFood);
             Assert.False(alert.IsCritical);
 
             Sql("UPDATE Alert SET CreatedDate = now() - interval '20 minutes'");
             service.BuildIncubatorNotifications();
-            alert = Assert.Single(AlertsOfType(Alert.AlertTypeEnum.PutInSolidFood));
+            alert = Assert.Single(Stored<IAlertRepository, Alert>(), a => a.Type == Alert.AlertTypeEnum.PutInSolidFood);
             Assert.True(alert.IsCritical);
-        }
-
-        static System.Collections.Generic.List<Alert> AlertsOfType(Alert.AlertTypeEnum type)
-        {
-            using (var session = IncuBird.Infrastructure.SessionHelper.OpenSession())
-            {
-                return IncuBird.Infrastructure.Repositories.RepositoryFactory.GetRepository<IncuBird.Infrastructure.Repositories.IAlertRepository, Alert>(session)
-                    .FindAll().Where(a => a.Type == type).ToList();
-            }
         }
     }
 }

@@ -116,6 +116,7 @@ namespace IncuBird.ApplicationLayer
                 List<Bird> birds = birdRepository.GetActiveBirds().ToList();
                 foreach (var bird in birds)
                 {
+                    bird.SetLastFeeding();
                     notis.AddRange(bird.GetAlerts());
                     CheckAndEmailFeedingHistory(bird, Session);
                 }

@@ -24,7 +24,7 @@ namespace IncuBird.ApplicationLayer
             using (var session = SessionHelper.OpenSession())
             {
                 var repo = RepositoryFactory.GetRepository<IUserChecklistItemTemplateRepository, UserChecklistItemTemplate>(session);
-                var template = repo.FindAll().SingleOrDefault(p => p.Id == template1.Id);
+                var template = repo.FindAll().SingleOrDefault(p => p.ItemId == template1.ItemId);
                 repo.Remove(template);
                 session.Commit();
             }

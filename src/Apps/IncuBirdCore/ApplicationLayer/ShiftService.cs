@@ -12,6 +12,7 @@ namespace IncuBird.ApplicationLayer
         public void SendShiftReport(SystemUser user)
         {
             var data = BuildShiftReport(user);
+            Infrastructure.Email.EmailHelper.SendEmail(string.Format("Incubird Shift Report [User: {0}]", user.Name), data);
         }
 
         private string BuildShiftReport(SystemUser user)

@@ -8,6 +8,10 @@ namespace IncuBird.Domain.Services
         {
             using (var session = Infrastructure.SessionHelper.OpenSession())
             {
+                f.Validate();
+                IFeedingRepository repository = RepositoryFactory.GetRepository<IFeedingRepository, Model.Feeding>(session);
+                repository.Add(f);
+                session.Commit();
             }
         }
     }
