@@ -42,7 +42,7 @@ namespace IncuBird.Infrastructure.Email
                 mail.Body = body;
                 mail.IsBodyHtml = true;
 
-                SmtpClient smtp = new SmtpClient(smtpServer);
+                using SmtpClient smtp = new SmtpClient(smtpServer);
 
                 bool isAuthenticating = Convert.ToBoolean(ConfigHelper.GetConfigParameterAsString("MailSettings.IsAuthenticating"));
                 //if smtp authentication is required
