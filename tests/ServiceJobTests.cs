@@ -58,6 +58,10 @@ namespace IncuBird.Tests
             var birdService = new BirdService();
             var subSpecies = AddSubSpecies();
             Assert.Throws<ValidationException>(() => birdService.InsertSpecies(new BirdSpecies { SpeciesDescription = "Macaw" }));
+            Assert.Throws<ValidationException>(() => birdService.InsertSubSpecies(new BirdSubSpecies { SubSpeciesDescription = "Blue-and-yellow macaw", SpeciesId = subSpecies.SpeciesId }));
+            var namedLikeItsSpecies = new BirdSubSpecies { SubSpeciesDescription = "Macaw", SpeciesId = subSpecies.SpeciesId };
+            birdService.InsertSubSpecies(namedLikeItsSpecies);
+            birdService.DeleteSubSpecies(namedLikeItsSpecies);
 
             var species = new SpeciesApplicationService().GetAllSepcies().Single();
             species.SpeciesDescription = "Parrot";

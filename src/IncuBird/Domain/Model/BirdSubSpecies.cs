@@ -24,7 +24,7 @@ namespace IncuBird.Domain.Model
             valEngine.IsNullOrEmpty(this.SubSpeciesDescription, "Sub Species Name");
 
             var domService = new Services.DomainBirdSepeciesService();
-            if (!domService.IsSpeciesDescriptionUnique(this.SubSpeciesDescription, this.SubSpeciesId))
+            if (!domService.IsSubSpeciesDescriptionUnique(this.SubSpeciesDescription, this.SubSpeciesId))
             {
                 valEngine.AddCustomValidation("The specified sub-species already exists in the system");
             }

@@ -17,5 +17,15 @@ namespace IncuBird.Domain.Services
                 return !repo.FindAll().Any(s => s.SpeciesDescription == description && s.SpeciesId != id);
             }
         }
+
+        public bool IsSubSpeciesDescriptionUnique(string description, int id)
+        {
+            using (DatabaseSession session = SessionHelper.OpenSession())
+            {
+                ISubSpeciesRepository repo = RepositoryFactory.GetRepository<ISubSpeciesRepository, BirdSubSpecies>(session);
+
+                return !repo.FindAll().Any(s => s.SubSpeciesDescription == description && s.SubSpeciesId != id);
+            }
+        }
     }
 }
