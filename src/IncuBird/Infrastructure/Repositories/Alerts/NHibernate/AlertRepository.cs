@@ -84,8 +84,7 @@ namespace IncuBird.Infrastructure.Repositories
 
         public bool HasNotifiedOfCurrentMissedInterval(int userId, int attendanceInterval)
         {
-            var intervalStart = DateTime.Now.AddHours(-attendanceInterval);
-            return AlertsOfType(a => a.UserId == userId, Alert.AlertTypeEnum.MissedAttendance).Any(a => a.CreatedDate > intervalStart);
+            return HasNotifiedRecentlyForUser(userId, Alert.AlertTypeEnum.MissedAttendance, DateTime.Now.AddHours(-attendanceInterval));
         }
 
         public List<Alert> GetOpenNotificationsWithLimit(int limit)
