@@ -206,3 +206,7 @@ INSERT INTO SystemParameter (ParameterKey, ParameterValue) VALUES
     ('System.EmailRecipients', 'staff@localhost'),
     ('MailSettings.IsAuthenticating', 'false')
 ON CONFLICT DO NOTHING;
+
+-- UserService keeps passwords as bcrypt hashes: hash those of rows written before it did.
+CREATE EXTENSION IF NOT EXISTS pgcrypto;
+UPDATE SystemUser SET Password = crypt(trim(Password), gen_salt('bf', 11)) WHERE Password NOT LIKE '$2_$%';

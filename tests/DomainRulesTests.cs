@@ -1,11 +1,16 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations;
+using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using IncuBird.Domain.Model;
 using IncuBird.Domain.Model.Temperature;
 using IncuBird.Infrastructure.Email.HTML;
 using IncuBird.Infrastructure.Exceptions;
+using IncuBird.Infrastructure.Helpers;
 using Xunit;
+using ValidationException = IncuBird.Infrastructure.Exceptions.ValidationException;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -81,13 +86,14 @@ namespace IncuBird.Tests
         [Fact]
         public void WeightGainedForPeriodIsLastMinusFirstFeedingInsideIt()
         {
-            var bird = new Bird { Feedings = new List<Feeding>() };
+            var bird = new Bird();
             Assert.Equal(0, bird.GetWeightGainedForPeriod(DateTime.Now.AddDays(-1), DateTime.Now));
 
-            bird.Feedings.Add(new Feeding(10, DateTime.Now, 100) { CreatedDate = DateTime.Now.AddDays(-3) });
-            bird.Feedings.Add(new Feeding(10, DateTime.Now, 130) { CreatedDate = DateTime.Now.AddMinutes(-30) });
-            bird.Feedings.Add(new Feeding(10, DateTime.Now, 120) { CreatedDate = DateTime.Now.AddHours(-2) });
+            bird.AddFeeding(new Feeding(10, DateTime.Now, 100) { CreatedDate = DateTime.Now.AddDays(-3) });
+            bird.AddFeeding(new Feeding(10, DateTime.Now, 130) { CreatedDate = DateTime.Now.AddMinutes(-30) });
+            bird.AddFeeding(new Feeding(10, DateTime.Now, 120) { CreatedDate = DateTime.Now.AddHours(-2) });
             Assert.Equal(10, bird.GetWeightGainedForPeriod(DateTime.Now.AddDays(-1), DateTime.Now));
+            Assert.Equal(0, bird.GetWeightGainedForPeriod(DateTime.Now.AddDays(-5), DateTime.Now.AddDays(-4)));
         }
 
         [Fact]
@@ -131,6 +137,27 @@ namespace IncuBird.Tests
             Assert.StartsWith("<tr  bgcolor=\"#E0E0E0\"><td align=\"left\" colspan=\"2\">Birds</td></tr>", html);
             Assert.Contains("<td>R-1</td>", html);
             Assert.Contains("<td align=\"right\">12,345</td>", html);
+            Assert.Equal("13", StringHelper.FormatToWholeNumber("12.7"));
+        }
+
+        [Fact]
+        public void BirdStatusAndFoodTypeSerializeSideBySide()
+        {
+            var serializer = new DataContractSerializer(typeof(object[]), new[] { typeof(BirdStatusEnum), typeof(FoodTypeEnum) });
+            var stream = new MemoryStream();
+            serializer.WriteObject(stream, new object[] { BirdStatusEnum.Sold, FoodTypeEnum.Solid });
+            stream.Position = 0;
+            Assert.Equal(new object[] { BirdStatusEnum.Sold, FoodTypeEnum.Solid }, (object[])serializer.ReadObject(stream));
+        }
+
+        [Fact]
+        public void BreedingRoomAndHandRearingCageCarryTheirKeyMetadata()
+        {
+            foreach (var (type, key) in new[] { (typeof(BreedingRoom), "BreedingRoomId"), (typeof(HandRearingCage), "HandRearingCageId") })
+            {
+                var properties = new AssociatedMetadataTypeTypeDescriptionProvider(type).GetTypeDescriptor(type).GetProperties();
+                Assert.NotNull(properties[key].Attributes[typeof(KeyAttribute)]);
+            }
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading.Tasks;
 using IncuBird.ApplicationLayer;
 using IncuBird.Domain.Model;
 using IncuBird.Domain.Services;
@@ -48,6 +49,9 @@ namespace IncuBird.Tests
             Assert.Contains("Shift End:", body);
             Assert.Contains("<td>R-1</td>", body);
             Assert.Contains("Blue-and-yellow macaw", body);
+
+            new ShiftService().SendShiftReport(new SystemUser("ben", "night") { Name = "BEN" });
+            Assert.Contains(mailServer.ReceivedEmail, m => m.Subject == "Incubird Shift Report [User: BEN]");
         }
 
         [Fact]
@@ -104,6 +108,11 @@ namespace IncuBird.Tests
             eggAlert.AcknowledgedDate = DateTime.Now;
             service.UpdateNotification(eggAlert);
             Assert.DoesNotContain(service.GetAllOpenAlerts(), a => a.AlertId == eggAlert.AlertId || a.Type == Alert.AlertTypeEnum.EggExpiryPeriod);
+
+            var held = new ChecklistService().Session;
+            Task.Factory.StartNew(() => new BirdService().BuildBirdNotifications(), TaskCreationOptions.LongRunning).Wait();
+            Assert.True(held.HibernateSession.IsOpen);
+            held.Dispose();
         }
     }
 }

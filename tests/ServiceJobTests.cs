@@ -20,6 +20,7 @@ namespace IncuBird.Tests
 
             var user = auth.AuthenticateUser("anna", "secret");
             Assert.Equal(added.UserId, user.UserId);
+            Assert.NotEqual("secret", Stored<IUserRepository, SystemUser>().Single().Password);
             Assert.Equal("STAFF", user.Roles.Single().RoleCode);
             Assert.Equal("ANNA", auth.GetUserProfile("anna").Name);
             Assert.Equal("anna", UserService.GetUserProfile(user.UserId).UserName);
@@ -46,6 +47,7 @@ namespace IncuBird.Tests
             user = UserService.GetAllUsers().Single();
             Assert.Equal(new[] { 1, 2 }, user.RolesIds.OrderBy(i => i));
             Assert.Equal("Anna B", user.Name);
+            Assert.Equal(user.UserId, UserService.Authenticate("anna", "secret").UserId);
 
             UserService.LogInCurrentUser("anna");
             UserService.DeleteUser(user);
@@ -172,6 +174,7 @@ namespace IncuBird.Tests
             service.DeleteItemTemplate(service.GetAllTemplates().Single(t => t.Question == "Lights off?"));
             var template = service.GetAllTemplates().Single();
             template.Question = "Rollers and water checked?";
+            service.UpdateItemTemplate(template);
             service.UpdateItemTemplate(template);
             Assert.Equal("Rollers and water checked?", service.GetAllTemplates().Single().Question);
 

@@ -8,7 +8,7 @@ namespace IncuBird.Domain.Model
         public System.Collections.Generic.List<BreedingRoom> BreedingRooms { get; set; }
     }
 
-    public class BreedingRoom : EntityBase
+    public partial class BreedingRoom : EntityBase
     {
         private int _breedingRoomId;
         private int _breedingRoomNumber;

@@ -5,7 +5,7 @@ using IncuBird.Infrastructure.Base;
 
 namespace IncuBird.Domain.Model
 {
-    public class HandRearingCage : EntityBase
+    public partial class HandRearingCage : EntityBase
     {
         #region Declarations
         private int _handRearingCageId;

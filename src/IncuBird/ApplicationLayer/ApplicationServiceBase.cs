@@ -5,6 +5,7 @@ namespace IncuBird.ApplicationLayer
 {
     public class ApplicationServiceBase
     {
+        [System.ThreadStatic]
         private static DatabaseSession _Session;
         public DatabaseSession Session
         {

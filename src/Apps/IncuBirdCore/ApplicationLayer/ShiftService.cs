@@ -62,8 +62,8 @@ namespace IncuBird.ApplicationLayer
             foreach (var bird in birdService.GetAllActiveBirds())
             {
 
-                var weightGainedInShift = bird.GetWeightGainedForPeriod(user.GetLastShift().StartTime,user.GetLastShift().EndTime.Value);
-                var weightGained7Days = bird.GetWeightGainedForPeriod(DateTime.Now.AddDays(-7), user.GetLastShift().EndTime.Value);
+                var weightGainedInShift = user.GetLastShift() == null ? 0 : bird.GetWeightGainedForPeriod(user.GetLastShift().StartTime, user.GetLastShift().EndTime ?? DateTime.Now);
+                var weightGained7Days = bird.GetWeightGainedForPeriod(DateTime.Now.AddDays(-7), user.GetLastShift()?.EndTime ?? DateTime.Now);
 
                 var row = new HtmlRow();
                 row.AddColumn(bird.RingNumber, bird.ParentsCageNumber.ToString(), bird.SubSpecies.SubSpeciesDescription, bird.LastFeeding == null ? "0" : bird.LastFeeding.Weight.ToString(), weightGainedInShift.ToString(), weightGained7Days.ToString());

@@ -120,9 +120,10 @@ namespace IncuBird.Domain.Model
 
         public Bird()
         {
+            Feedings = new List<Feeding>();
         }
 
-        public Bird(String ringNumber, BirdSubSpecies subSpecies, Boolean hasHatched, DateTime hatchDate)
+        public Bird(String ringNumber, BirdSubSpecies subSpecies, Boolean hasHatched, DateTime hatchDate) : this()
         {
             RingNumber = ringNumber;
             SubSpecies = subSpecies;
@@ -377,7 +378,7 @@ namespace IncuBird.Domain.Model
 
             DateTime startDate = DateTime.Parse(start.ToString("yyyy/MM/dd"));
 
-            Feeding firstFeeding = this.Feedings.OrderBy(f => f.CreatedDate).FirstOrDefault(f => f.CreatedDate > startDate);
+            Feeding firstFeeding = this.Feedings.OrderBy(f => f.CreatedDate).FirstOrDefault(f => f.CreatedDate < end && f.CreatedDate > startDate);
 
             Feeding lastFeeding = this.Feedings.OrderByDescending(f => f.CreatedDate).FirstOrDefault(f => f.CreatedDate < end && f.CreatedDate > startDate);
 

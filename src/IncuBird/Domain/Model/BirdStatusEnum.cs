@@ -3,7 +3,7 @@ using System.ComponentModel.DataAnnotations;
 
 namespace IncuBird.Domain.Model
 {
-    [DataContract(Name = "FoodType", Namespace = "http://www.mysite.com/site/")]
+    [DataContract(Name = "BirdStatus", Namespace = "http://www.mysite.com/site/")]
     public enum BirdStatusEnum
     {
         [EnumMember]

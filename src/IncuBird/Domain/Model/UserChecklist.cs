@@ -137,7 +137,7 @@ namespace IncuBird.Domain.Model
         public override void Validate()
         {
             DomainChecklistItemService domainChecklistItemService = new DomainChecklistItemService();
-            if (domainChecklistItemService.DoesQuestionExists(Question))
+            if (domainChecklistItemService.DoesQuestionExists(Question, ItemId))
             {
                 throw new System.ComponentModel.DataAnnotations.ValidationException("This question already exists in the checklist");
             }

@@ -29,7 +29,7 @@ namespace IncuBird.ApplicationLayer
                     throw new AuthenticationException(string.Format("The user '{0}' does not exists.", userName));
                 }
 
-                if (password.Trim() != authUser.Password.Trim())
+                if (!BCrypt.Net.BCrypt.Verify(password.Trim(), authUser.Password.Trim()))
                 {
                     throw new AuthenticationException("The username/password combination is incorrect");
                 }
@@ -99,6 +99,7 @@ namespace IncuBird.ApplicationLayer
 
                 user.AddRoles((List<Role>)GetAllRolesForUser(user));
                 user.AddAttendanceDays((List<UserAttendanceDay>)GetAllAttendanceDaysForUser(user));
+                user.Password = BCrypt.Net.BCrypt.HashPassword(user.Password.Trim());
 
                 repository.Add(user);
                 session.Commit();
@@ -113,6 +114,8 @@ namespace IncuBird.ApplicationLayer
 
                 user.AddRoles((List<Role>)GetAllRolesForUser(user));
                 user.AddAttendanceDays((List<UserAttendanceDay>)GetAllAttendanceDaysForUser(user));
+                if (user.Password != GetUserProfile(user.UserId).Password)
+                    user.Password = BCrypt.Net.BCrypt.HashPassword(user.Password.Trim());
 
                 repository.Update(user);
                 session.Commit();

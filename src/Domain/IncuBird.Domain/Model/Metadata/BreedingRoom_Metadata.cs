@@ -5,10 +5,10 @@ using System.Collections.Generic;
 using System.ServiceModel.DomainServices.Server;
 using IncuBird.Domain.Model.Temperature;
 
-namespace IncuBird.Domain.Model.MetaData
+namespace IncuBird.Domain.Model
 {
     [MetadataType(typeof(BreedingRoomMetadata))]
-    public class BreedingRoom
+    public partial class BreedingRoom
     {
         internal sealed class BreedingRoomMetadata
         {

@@ -1,10 +1,9 @@
 using System.ComponentModel.DataAnnotations;
-using IncuBird.Domain.Model.MetaData;
 
-namespace IncuBird.Domain.Model.MetaData
+namespace IncuBird.Domain.Model
 {
     [MetadataType(typeof(HandRearingCageMetadata))]
-    public class HandRearingCage
+    public partial class HandRearingCage
     {
         internal sealed class HandRearingCageMetadata
         {

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel.DataAnnotations;
 using System.Runtime.Serialization;
-using IncuBird.Domain.Model.MetaData;
 using IncuBird.Infrastructure;
 using IncuBird.Infrastructure.Base;
 

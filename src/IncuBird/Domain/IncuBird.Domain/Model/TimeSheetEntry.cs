@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel.DataAnnotations;
-using IncuBird.Domain.Model.MetaData;
 using IncuBird.Infrastructure.Base;
 
 namespace IncuBird.Domain.Model

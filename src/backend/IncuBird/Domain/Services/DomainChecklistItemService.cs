@@ -9,7 +9,7 @@ namespace IncuBird.Domain.Services
     public class DomainChecklistItemService
     {
 
-        public bool DoesQuestionExists(string question)
+        public bool DoesQuestionExists(string question, int itemId)
         {
             using (DatabaseSession session = SessionHelper.OpenSession())
             {
@@ -17,7 +17,7 @@ namespace IncuBird.Domain.Services
                     RepositoryFactory.GetRepository<IUserChecklistItemTemplateRepository, UserChecklistItemTemplate>(
                         session);
 
-                var questionItem = repository.FindAll().FirstOrDefault(i => i.Question == question);
+                var questionItem = repository.FindAll().FirstOrDefault(i => i.Question == question && i.ItemId != itemId);
 
                 return (questionItem != null);
 

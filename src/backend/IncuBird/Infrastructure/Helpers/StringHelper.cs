@@ -17,7 +17,7 @@ namespace IncuBird.Infrastructure.Helpers
 
         public static string FormatToWholeNumber(string value)
         {
-            return String.Format("{0:d}", value);
+            return String.Format("{0:0}", Convert.ToDecimal(value));
         }
 
         public static int GetThousandSeparatorAsInt(string value)
