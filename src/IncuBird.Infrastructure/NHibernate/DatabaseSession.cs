@@ -17,7 +17,13 @@ namespace IncuBird.Infrastructure.Data {
 
     public DatabaseSession() {
       hibernateSession = NHibernateHelper.OpenSession();
-      hibernateTransaction = hibernateSession.BeginTransaction();
+      try {
+        hibernateTransaction = hibernateSession.BeginTransaction();
+      }
+      catch (Exception) {
+        hibernateSession.Dispose();
+        throw;
+      }
     }
 
     public void Commit() {

@@ -99,6 +99,8 @@ namespace IncuBird.ApplicationLayer
                 IBirdRepository birdRepository = RepositoryFactory.GetRepository<IBirdRepository, Bird>(session);
                 ISubSpeciesRepository speciesRepository = RepositoryFactory.GetRepository<ISubSpeciesRepository, BirdSubSpecies>(session);
                 var _bird = birdRepository.FindAll().Where(b=>b.BirdId == bird.BirdId).FirstOrDefault();
+                if (_bird == null)
+                    return;
                 bird.SubSpecies = _bird.SubSpecies;
                 session.HibernateSession.Evict(_bird);
                 birdRepository.Remove(bird);

@@ -20,7 +20,7 @@ namespace IncuBird.Infrastructure
         }
         public void IsEmptyDouble(double value, string field)
         {
-            if (((int)value) == 0)
+            if (value == 0)
                 _Validations.Add(string.Format("The field '{0}' is not allowed to be empty.", field));
         }
         public void IsEmptyDate(DateTime date, string field)

@@ -25,6 +25,8 @@ namespace IncuBird.ApplicationLayer
             {
                 var repo = RepositoryFactory.GetRepository<IUserChecklistItemTemplateRepository, UserChecklistItemTemplate>(session);
                 var template = repo.FindAll().SingleOrDefault(p => p.ItemId == template1.ItemId);
+                if (template == null)
+                    return;
                 repo.Remove(template);
                 session.Commit();
             }

@@ -8,15 +8,18 @@ using NHibernate.Cfg;
 namespace IncuBird.Infrastructure.NHibernate.Helpers {
   public static class NHibernateHelper {
     private static ISessionFactory _sessionFactory;
+    private static readonly object _sessionFactoryLock = new object();
 
     public static ISessionFactory SessionFactory {
       get {
-        if (_sessionFactory == null)
-        {
-          var configuration = new Configuration();
-          configuration.Configure();
-          configuration.AddAssembly(typeof (NHibernateHelper).Assembly);
-          _sessionFactory = configuration.BuildSessionFactory();
+        lock (_sessionFactoryLock) {
+          if (_sessionFactory == null)
+          {
+            var configuration = new Configuration();
+            configuration.Configure();
+            configuration.AddAssembly(typeof (NHibernateHelper).Assembly);
+            _sessionFactory = configuration.BuildSessionFactory();
+          }
         }
 
         return _sessionFactory;

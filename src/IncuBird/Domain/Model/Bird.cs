@@ -313,11 +313,11 @@ namespace IncuBird.Domain.Model
 
             if (this.HasMissedHandFeeding())
             {
-                Feeding lastFeeding = this.Feedings.OrderByDescending(f => f.CreatedDate).FirstOrDefault();
+                Feeding lastFeeding = this.LastFeeding;
 
                 String alertMessage = String.Format(
 
-                   "The bird with ring number {0} was not fed in the last {1} minutes", this.RingNumber, (Int32)DateTime.Now.Subtract(lastFeeding.CreatedDate).TotalMinutes);
+                   "The bird with ring number {0} was not fed in the last {1} minutes", this.RingNumber, (Int32)DateTime.Now.Subtract(lastFeeding.FeedingTime).TotalMinutes);
 
                 alerts.Add(new Alert("Missed Hand Feeding", alertMessage, Alert.AlertTypeEnum.MissedFeeding,
                                      Alert.AlertExpirationPeriod.Always, null, this.BirdId, null));
@@ -366,7 +366,7 @@ namespace IncuBird.Domain.Model
                 return "less than a day";
             }
 
-            return elapsed.TotalDays.ToString() + " day(s)";
+            return ((Int32)elapsed.TotalDays).ToString() + " day(s)";
         }
 
         public virtual Int32 GetWeightGainedForPeriod(DateTime start, DateTime end)

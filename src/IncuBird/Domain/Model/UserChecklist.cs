@@ -45,7 +45,7 @@ namespace IncuBird.Domain.Model
             if (!string.IsNullOrEmpty(NewShiftUserName))
             {
                 try { UserService.Authenticate(NewShiftUserName, NewShiftPassword); }
-                catch (System.Exception) { throw new IncuBird.Infrastructure.Exceptions.ValidationException("New shift credentials are incorrect"); }
+                catch (System.Exception e) when (e is AuthenticationException || e is IncuBird.Infrastructure.Exceptions.ValidationException) { throw new IncuBird.Infrastructure.Exceptions.ValidationException("New shift credentials are incorrect"); }
             }
         }
 

@@ -27,7 +27,7 @@ namespace IncuBird.Infrastructure.Email
             {
                 string smtpServer = ConfigHelper.GetConfigParameterAsString("MailSettings.SMTP");
 
-                MailMessage mail = new MailMessage();
+                using MailMessage mail = new MailMessage();
 
                 foreach (string recipient in recipients)
                 {
