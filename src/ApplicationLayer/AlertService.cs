@@ -29,8 +29,8 @@ namespace IncuBird.ApplicationLayer
             var birdService = new BirdService();
             birdService.BuildBirdNotifications();
 
-            var incubatoirService = new IncubatorService();
-            incubatoirService.BuildIncubatorNotifications();
+            var incubatorService = new IncubatorService();
+            incubatorService.BuildIncubatorNotifications();
 
             UserService.BuildNotificationsForUsers();
             

@@ -98,11 +98,11 @@ namespace IncuBird.ApplicationLayer
             {
                 IBirdRepository birdRepository = RepositoryFactory.GetRepository<IBirdRepository, Bird>(session);
                 ISubSpeciesRepository speciesRepository = RepositoryFactory.GetRepository<ISubSpeciesRepository, BirdSubSpecies>(session);
-                var _bird = birdRepository.FindAll().Where(b=>b.BirdId == bird.BirdId).FirstOrDefault();
-                if (_bird == null)
+                var existingBird = birdRepository.FindAll().Where(b=>b.BirdId == bird.BirdId).FirstOrDefault();
+                if (existingBird == null)
                     return;
-                bird.SubSpecies = _bird.SubSpecies;
-                session.HibernateSession.Evict(_bird);
+                bird.SubSpecies = existingBird.SubSpecies;
+                session.HibernateSession.Evict(existingBird);
                 birdRepository.Remove(bird);
                 session.Commit();
             }
@@ -167,7 +167,7 @@ namespace IncuBird.ApplicationLayer
             if (bird.Feedings.Count == 0)
                 return;
 
-            string emailBody = BuildEmailBodyForReadingHistory(bird, 1);
+            string emailBody = BuildEmailBodyForFeedingHistory(bird, 1);
             SendEmailResult emailResult = EmailHelper.SendEmail(String.Format("Incubird Feeding History Report [Ring Number: {0}]", bird.RingNumber), emailBody);
             if (emailResult.Success)
             {
@@ -177,7 +177,7 @@ namespace IncuBird.ApplicationLayer
             }
         }
 
-        private string BuildEmailBodyForReadingHistory(Bird bird, int days)
+        private string BuildEmailBodyForFeedingHistory(Bird bird, int days)
         {
             HtmlDocument document = new HtmlDocument();
             document.AddHeaderText(BuildEmailHeaderForBird(bird));
@@ -277,7 +277,7 @@ namespace IncuBird.ApplicationLayer
             }
         }
 
-        public IList<Feeding> GetPagedFeedingsForBird(int birdId, int skpiCount, int pageSize)
+        public IList<Feeding> GetPagedFeedingsForBird(int birdId, int skipCount, int pageSize)
         {
             using (DatabaseSession session = SessionHelper.OpenSession())
             {
@@ -285,7 +285,7 @@ namespace IncuBird.ApplicationLayer
                 var feedings = feedingRepository.FindAll()
                     .Where(f => f.BirdId == birdId)
                     .OrderByDescending(f => f.FeedingTime)
-                    .Skip(skpiCount)
+                    .Skip(skipCount)
                     .Take(pageSize)
                     .ToList()
                     ;

@@ -8,23 +8,23 @@ namespace IncuBird.ApplicationLayer
 {
 	public class ChecklistService : ApplicationServiceBase
 	{
-        public void AddItemTemplate(UserChecklistItemTemplate template1)
+        public void AddItemTemplate(UserChecklistItemTemplate itemTemplate)
         {
             using (var session = SessionHelper.OpenSession())
             {
-                template1.Validate();
+                itemTemplate.Validate();
                 var repo = RepositoryFactory.GetRepository<IUserChecklistItemTemplateRepository, UserChecklistItemTemplate>(session);
-                repo.Add(template1);
+                repo.Add(itemTemplate);
                 session.Commit();
             }
         }
 
-        public void DeleteItemTemplate(UserChecklistItemTemplate template1)
+        public void DeleteItemTemplate(UserChecklistItemTemplate itemTemplate)
         {
             using (var session = SessionHelper.OpenSession())
             {
                 var repo = RepositoryFactory.GetRepository<IUserChecklistItemTemplateRepository, UserChecklistItemTemplate>(session);
-                var template = repo.FindAll().SingleOrDefault(p => p.ItemId == template1.ItemId);
+                var template = repo.FindAll().SingleOrDefault(p => p.ItemId == itemTemplate.ItemId);
                 if (template == null)
                     return;
                 repo.Remove(template);
@@ -32,13 +32,13 @@ namespace IncuBird.ApplicationLayer
             }
         }
 
-        public void UpdateItemTemplate(UserChecklistItemTemplate template1)
+        public void UpdateItemTemplate(UserChecklistItemTemplate itemTemplate)
         {
             using (var session = SessionHelper.OpenSession())
             {
-                template1.Validate();
+                itemTemplate.Validate();
                 var repo = RepositoryFactory.GetRepository<IUserChecklistItemTemplateRepository, UserChecklistItemTemplate>(session);
-                repo.Update(template1);
+                repo.Update(itemTemplate);
                 session.Commit();
             }
         }

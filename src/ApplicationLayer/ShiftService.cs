@@ -36,15 +36,15 @@ namespace IncuBird.ApplicationLayer
             row.AddColumn(string.Format("User: {0}", user.Name));
             htmlDoc.AddRow(row);
 
-            var row2 = new HtmlRow();
-            row2.AddColumn(string.Format("Shift Start: {0}", user.GetLastShift() == null ? "Unknown" : user.GetLastShift().StartTime.ToString(CultureInfo.InvariantCulture)));
-            htmlDoc.AddRow(row2);
+            var shiftStartRow = new HtmlRow();
+            shiftStartRow.AddColumn(string.Format("Shift Start: {0}", user.GetLastShift() == null ? "Unknown" : user.GetLastShift().StartTime.ToString(CultureInfo.InvariantCulture)));
+            htmlDoc.AddRow(shiftStartRow);
 
-            var row3 = new HtmlRow();
+            var shiftEndRow = new HtmlRow();
             if (user.GetLastShift() != null && user.GetLastShift().EndTime.HasValue)
-                row3.AddColumn(string.Format("Shift End: {0}", user.GetLastShift() == null ? "Unknown" : user.GetLastShift().EndTime.Value.ToString(CultureInfo.InvariantCulture)));
+                shiftEndRow.AddColumn(string.Format("Shift End: {0}", user.GetLastShift() == null ? "Unknown" : user.GetLastShift().EndTime.Value.ToString(CultureInfo.InvariantCulture)));
 
-            htmlDoc.AddRow(row3);
+            htmlDoc.AddRow(shiftEndRow);
 
             return htmlDoc.ToString();
         }
@@ -89,10 +89,10 @@ namespace IncuBird.ApplicationLayer
                 return htmlDoc.ToString();
             }
 
-           foreach (var birdService in user.GetLastCheckList().UserChecklistItems)
+           foreach (var item in user.GetLastCheckList().UserChecklistItems)
             {
                 var row = new HtmlRow();
-                row.AddColumn(birdService.Question, birdService.ToString());
+                row.AddColumn(item.Question, item.ToString());
                 htmlDoc.AddRow(row);
             }
 

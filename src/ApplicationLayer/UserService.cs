@@ -283,7 +283,7 @@ namespace IncuBird.ApplicationLayer
                 var userRepository = RepositoryFactory.GetRepository<IUserRepository, SystemUser> (session);
                 var user = userRepository.FindAll().Where(u => u.UserId == n.UserId).FirstOrDefault();
 
-                var noti = repository.FindAll().Where(noti1 => noti1.AlertId == n.AlertId).FirstOrDefault();
+                var noti = repository.FindAll().Where(a => a.AlertId == n.AlertId).FirstOrDefault();
                 if (noti != null)
                 {
                     var body = BuildEmailBodyForMissedAttendance(user, reportDays);
@@ -311,9 +311,9 @@ namespace IncuBird.ApplicationLayer
             var timesheetEntries = user.TimeSheet.Where(f => f.CreatedDate > DateTime.Now.AddDays(reportDays * (-1))).OrderBy(d => d.CreatedDate);
             foreach (var t in timesheetEntries)
             {
-                var rowGreen = new HtmlRow();
-                rowGreen.AddColumn(new[] { t.StartTime.ToString(), t.EndTime.ToString()});
-                htmlDocument.AddRow(rowGreen);
+                var row = new HtmlRow();
+                row.AddColumn(new[] { t.StartTime.ToString(), t.EndTime.ToString()});
+                htmlDocument.AddRow(row);
             }
 
             string htmlText = htmlDocument.ToString();

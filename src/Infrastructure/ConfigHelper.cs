@@ -10,7 +10,7 @@ namespace IncuBird.Infrastructure
             {
                 IConfigurationRepository repo = RepositoryFactory.GetRepository<IConfigurationRepository, SystemParameter>(session);
 
-                var systemParameter = repo.GetSystemParamter(key);
+                var systemParameter = repo.GetSystemParameter(key);
                 if (systemParameter == null)
                     return null;
 

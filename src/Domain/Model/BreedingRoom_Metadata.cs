@@ -19,7 +19,7 @@ namespace IncuBird.Domain.Model
             private int _breedingRoomId;
             private int _breedingRoomNumber;
             private IList<Incubator> _incubators;
-            private IList<HandRearingCage> _hanRearingCages;
+            private IList<HandRearingCage> _handRearingCages;
             private IList<TemperatureInfo> _temperatureHistory;
             private string _createdBy;
             private DateTime _createdDate;
@@ -58,8 +58,8 @@ namespace IncuBird.Domain.Model
             [Association("Room_HandRearingCage", "HandRearingCageId", "BreedingRoomId")]
             public IList<HandRearingCage> HandRearingCages
             {
-                get { return _hanRearingCages; }
-                set { _hanRearingCages = value; }
+                get { return _handRearingCages; }
+                set { _handRearingCages = value; }
             }
 
             [Association("Room_TemperatureInfo", "TemperatureInfoId", "BreedingRoomId")]

@@ -70,11 +70,11 @@ namespace IncuBird.Domain.Model
 
         public Feeding() { }
 
-        public Feeding(int quantity, DateTime feedingTime, int weigth)
+        public Feeding(int quantity, DateTime feedingTime, int weight)
         {
             this.Quantity = quantity;
             this.FeedingTime = feedingTime;
-            this.Weight = weigth;
+            this.Weight = weight;
         }
 
         #endregion Constructors

@@ -11,11 +11,11 @@ namespace IncuBird.Domain.Model
 
             #region Properties
 
-            #region Local Varibales
+            #region Local Variables
 
             private int _handRearingCageId;
 
-            #endregion Local Varibales
+            #endregion Local Variables
 
             [Key]
             public int HandRearingCageId { get { return _handRearingCageId; } set { _handRearingCageId = value; } }

@@ -20,10 +20,10 @@ namespace IncuBird.Domain.Model
         public Role()
         {
         }
-        public Role(string roleCode, string rollDescription)
+        public Role(string roleCode, string roleDescription)
         {
             RoleCode = roleCode;
-            RoleDescription= rollDescription;
+            RoleDescription= roleDescription;
 
         }
         #endregion

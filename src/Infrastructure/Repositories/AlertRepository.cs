@@ -47,9 +47,9 @@ namespace IncuBird.Infrastructure.Repositories
             return AlertsOfType(a => a.BirdId == birdId, type).Any(a => a.CreatedDate > baseDate);
         }
 
-        public bool HasNotifiedRecentlyForUser(int userSId, Alert.AlertTypeEnum type, DateTime baseDate)
+        public bool HasNotifiedRecentlyForUser(int userId, Alert.AlertTypeEnum type, DateTime baseDate)
         {
-            return AlertsOfType(a => a.UserId == userSId, type).Any(a => a.CreatedDate > baseDate);
+            return AlertsOfType(a => a.UserId == userId, type).Any(a => a.CreatedDate > baseDate);
         }
 
         public bool HasOpenNotificationForIncubator(int incubatorId, Alert.AlertTypeEnum type)

@@ -20,7 +20,7 @@ namespace IncuBird.Infrastructure.Repositories {
     #endregion
 
     #region Public Methods
-    public SystemParameter GetSystemParamter(string key) {
+    public SystemParameter GetSystemParameter(string key) {
       return Session.Query<SystemParameter>().FirstOrDefault(p => p.ParameterKey == key);
     }
     #endregion

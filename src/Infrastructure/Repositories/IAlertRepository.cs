@@ -13,7 +13,7 @@ namespace IncuBird.Infrastructure.Repositories
 
         bool HasNotifiedRecentlyForIncubator(int incubatorId, Alert.AlertTypeEnum type, DateTime baseDate);
         bool HasNotifiedRecentlyForBird(int birdId, Alert.AlertTypeEnum type, DateTime baseDate);
-        bool HasNotifiedRecentlyForUser(int userSId, Alert.AlertTypeEnum type, DateTime baseDate);
+        bool HasNotifiedRecentlyForUser(int userId, Alert.AlertTypeEnum type, DateTime baseDate);
         bool HasOpenNotificationForIncubator(int incubatorId, Alert.AlertTypeEnum type);
         bool HasOpenNotificationForBird(int birdId, Alert.AlertTypeEnum type);
         bool HasOpenNotificationForUser(int userId, Alert.AlertTypeEnum type);

@@ -2,6 +2,6 @@ namespace IncuBird.Infrastructure.Repositories
 {
     public interface IConfigurationRepository : IRepository<SystemParameter>
     {
-        SystemParameter GetSystemParamter(string key);
+        SystemParameter GetSystemParameter(string key);
     }
 }
