@@ -25,8 +25,7 @@ namespace IncuBird.ApplicationLayer
 
         DatabaseSession GetSession()
         {
-            DatabaseSession session = SessionHelper.OpenSession();
-            return session;
+            return SessionHelper.OpenSession();
         }
     }
 }

@@ -10,8 +10,7 @@ namespace IncuBird.ApplicationLayer
     {
         public SystemUser AuthenticateUser(string userName, string password)
         {
-            SystemUser user = UserService.Authenticate(userName, password);
-            return user;
+            return UserService.Authenticate(userName, password);
         }
 
         public SystemUser GetUserProfile(string userName)

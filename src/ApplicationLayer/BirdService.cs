@@ -65,8 +65,7 @@ namespace IncuBird.ApplicationLayer
             using (DatabaseSession session = SessionHelper.OpenSession())
             {
                 IBirdRepository birdRepository = RepositoryFactory.GetRepository<IBirdRepository, Bird>(session);
-                var birdCount = birdRepository.GetTotalBirdCountInIncubator(incubatorId);
-                return birdCount;
+                return birdRepository.GetTotalBirdCountInIncubator(incubatorId);
             }
         }
 
@@ -193,8 +192,7 @@ namespace IncuBird.ApplicationLayer
                 document.AddRow(row);
             }
 
-            string emailBody = document.ToString();
-            return emailBody;
+            return document.ToString();
         }
 
         private string BuildEmailHeaderForBird(Bird b)
@@ -282,14 +280,13 @@ namespace IncuBird.ApplicationLayer
             using (DatabaseSession session = SessionHelper.OpenSession())
             {
                 IFeedingRepository feedingRepository = RepositoryFactory.GetRepository<IFeedingRepository, Feeding>(session);
-                var feedings = feedingRepository.FindAll()
+                return feedingRepository.FindAll()
                     .Where(f => f.BirdId == birdId)
                     .OrderByDescending(f => f.FeedingTime)
                     .Skip(skipCount)
                     .Take(pageSize)
                     .ToList()
                     ;
-                return feedings;
             }
         }
     }

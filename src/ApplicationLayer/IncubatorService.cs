@@ -41,11 +41,9 @@ namespace IncuBird.ApplicationLayer
             {
                 ITemperatureInfoRepository repo = RepositoryFactory.GetRepository<ITemperatureInfoRepository, TemperatureInfo>(session);
 
-                var temps = repo.FindAll().Where(t => t.IncubatorId == incubatorId)
+                return repo.FindAll().Where(t => t.IncubatorId == incubatorId)
                                 .OrderByDescending(d=>d.CreatedDate)
-                                .Skip(skip).Take(size);
-
-                return temps.ToList();
+                                .Skip(skip).Take(size).ToList();
             }
         }
 
@@ -259,10 +257,8 @@ namespace IncuBird.ApplicationLayer
             {
                 IIncubatorRepository repo = RepositoryFactory.GetRepository<IIncubatorRepository, Incubator>(session);
 
-                var feedings = repo.GetAllSolidFoodFeedings(incubatorId).OrderByDescending(d=>d.CreatedDate)
-                                     .Skip(skip).Take(size);
-
-                return feedings.ToList();
+                return repo.GetAllSolidFoodFeedings(incubatorId).OrderByDescending(d=>d.CreatedDate)
+                                     .Skip(skip).Take(size).ToList();
             }
         }
 

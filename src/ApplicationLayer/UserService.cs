@@ -74,9 +74,7 @@ namespace IncuBird.ApplicationLayer
             using (var session = SessionHelper.OpenSession())
             {
                 var userRepository = RepositoryFactory.GetRepository<IUserRepository, SystemUser>(session);
-                var user = userRepository.FindByUserName(userName);
-
-                return user;
+                return userRepository.FindByUserName(userName);
             }
         }
 
@@ -85,9 +83,7 @@ namespace IncuBird.ApplicationLayer
             using (var session = SessionHelper.OpenSession())
             {
                 var userRepository = RepositoryFactory.GetRepository<IUserRepository, SystemUser>(session);
-                var user = userRepository.FindAll().Where(u => u.UserId == userId).FirstOrDefault();
-
-                return user;
+                return userRepository.FindAll().Where(u => u.UserId == userId).FirstOrDefault();
             }
         }
 
@@ -184,8 +180,7 @@ namespace IncuBird.ApplicationLayer
             using (var session = SessionHelper.OpenSession())
             {
                 var roleRepository = RepositoryFactory.GetRepository<IRoleRepository, Role>(session);
-                var roles = roleRepository.FindAll().Where(role => user.RolesIds.Contains(role.RoleId)).ToList();
-                return roles;
+                return roleRepository.FindAll().Where(role => user.RolesIds.Contains(role.RoleId)).ToList();
             }
         }
 
@@ -205,8 +200,7 @@ namespace IncuBird.ApplicationLayer
                 var repository = RepositoryFactory.GetRepository<IUserAttendanceDayRepository, UserAttendanceDay>(session);
                 if (user.AttendanceDays != null)
                 {
-                    var attendanceDays = repository.FindAll().Where(att => user.AttendanceDayIds.Contains(att.AttendanceDayId)).ToList();
-                    return attendanceDays;
+                    return repository.FindAll().Where(att => user.AttendanceDayIds.Contains(att.AttendanceDayId)).ToList();
                 }
                 else
                 {
@@ -316,9 +310,7 @@ namespace IncuBird.ApplicationLayer
                 htmlDocument.AddRow(row);
             }
 
-            string htmlText = htmlDocument.ToString();
-
-            return htmlText;
+            return htmlDocument.ToString();
         }
 
         private static bool HasNotifiedOfCurrentMissedInterval(Alert noti, DatabaseSession session)

@@ -254,9 +254,7 @@ namespace IncuBird.Domain.Model
 
             if (lastFeeding != null)
             {
-                Int32 interval = inc.HandFeedingInterval;
-
-                if (DateTime.Now.Subtract(lastFeeding.FeedingTime).TotalHours > interval)
+                if (DateTime.Now.Subtract(lastFeeding.FeedingTime).TotalHours > inc.HandFeedingInterval)
                 {
                     return true;
                 }

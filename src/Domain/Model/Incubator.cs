@@ -126,8 +126,7 @@ namespace IncuBird.Domain.Model
                     return true;
                 else
                 {
-                    var now = DateTime.Now;
-                    if (now.Subtract(LastSolidFeeding.FeedingEndDate.Value).TotalHours > SolidFeedingInterval)
+                    if (DateTime.Now.Subtract(LastSolidFeeding.FeedingEndDate.Value).TotalHours > SolidFeedingInterval)
                         return true;
                 }
             }
@@ -141,8 +140,7 @@ namespace IncuBird.Domain.Model
                 return false;
             if (LastSolidFeeding != null && LastSolidFeeding.FeedingEndDate == null)
             {
-                var now = DateTime.Now;
-                if (now.Subtract(LastSolidFeeding.FeedingStartDate.Value).TotalHours > 1)
+                if (DateTime.Now.Subtract(LastSolidFeeding.FeedingStartDate.Value).TotalHours > 1)
                     return true;
             }
             return false;

@@ -224,7 +224,7 @@ namespace IncuBird.Infrastructure.Email
             {
                 try
                 {
-                    int i = Convert.ToInt32(value);
+                    Convert.ToInt32(value);
 
                     return true;
                 }

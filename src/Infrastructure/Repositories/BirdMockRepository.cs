@@ -38,12 +38,10 @@ namespace IncuBird.Infrastructure.Repositories {
     }
 
     public IList<Bird> GetActiveBirds() {
-      var birds = Session
+      return Session
                     .Query<Bird>()
                     .Where(b => b.Status == BirdStatusEnum.Available)
                     .ToList();
-
-      return birds;
     }
 
     /// <summary>
@@ -64,11 +62,9 @@ namespace IncuBird.Infrastructure.Repositories {
     /// <param name="incubatorId">The incubator id.</param>
     public int GetTotalBirdCountInIncubator(
       int incubatorId) {
-      var birdCount = Session.QueryOver<Bird>()
+      return Session.QueryOver<Bird>()
                         .Where(b => b.IncubatorId == incubatorId && b.Status == BirdStatusEnum.Available)
                         .RowCount();
-
-      return birdCount;
     } //GetTotalBirdCountInIncubator
 
     public Bird GetBirdByRingNumber(

@@ -19,22 +19,18 @@ namespace IncuBird.Infrastructure.Repositories {
 
     #region Public Methods
     public IList<Bird> GetAllBirds() {
-      var birds = Session
+      return Session
                     .Query<Bird>()
                     .OrderBy(b => b.RingNumber)
                     .ToList();
-
-      return birds;
     }
 
     public IList<Bird> GetActiveBirds() {
-      var birds = Session
+      return Session
                     .Query<Bird>()
                     .Where(b => b.Status == BirdStatusEnum.Available)
                     .OrderBy(b => b.RingNumber)
                     .ToList();
-
-      return birds;
     }
 
     /// <summary>
@@ -56,11 +52,9 @@ namespace IncuBird.Infrastructure.Repositories {
     /// <param name="incubatorId">The incubator id.</param>
     public int GetTotalBirdCountInIncubator(
       int incubatorId) {
-      var birdCount = Session.QueryOver<Bird>()
+      return Session.QueryOver<Bird>()
                         .Where(b => b.IncubatorId == incubatorId && b.Status == BirdStatusEnum.Available)
                         .RowCount();
-
-      return birdCount;
     } //GetTotalBirdCountInIncubator
 
     /// <summary>
@@ -69,21 +63,16 @@ namespace IncuBird.Infrastructure.Repositories {
     /// <param name="ringNumber">The ring number.</param>
     public Bird GetBirdByRingNumber(
       string ringNumber) {
-      var bird = Session.QueryOver<Bird>()
+      return Session.QueryOver<Bird>()
                    .Where(b => b.RingNumber == ringNumber)
                    .SingleOrDefault();
-
-
-      return bird;
     } //GetBirdByRingNumber
 
     public Bird GetBirdById(
       int birdId) {
-      var bird = Session.QueryOver<Bird>()
+      return Session.QueryOver<Bird>()
                    .Where(b => b.BirdId == birdId)
                    .SingleOrDefault();
-
-      return bird;
     }
     #endregion
 

@@ -19,8 +19,7 @@ namespace IncuBird.Infrastructure.Repositories {
 
     #region Public Methods
     public List<Incubator> GetAllIncubators() {
-      List<Incubator> incubatorsList = FindAll().ToList();
-      return incubatorsList;
+      return FindAll().ToList();
     }
 
     /// <summary>
@@ -42,10 +41,8 @@ namespace IncuBird.Infrastructure.Repositories {
 
     public List<SolidFeeding> GetAllSolidFoodFeedings(
       int incubatorId) {
-      var solidFeedingList = Session.Query<SolidFeeding>()
+      return Session.Query<SolidFeeding>()
                             .Where(i => i.IncubatorId == incubatorId).ToList();
-
-      return solidFeedingList;
     }
 
 

@@ -22,7 +22,7 @@ namespace IncuBird.Infrastructure.Repositories.Configuration {
     }
 
     protected override string ElementName {
-      get { return "repositoryMapping"; }
+      get { return RepositoryMappingConstants.ConfigurationElementName; }
     }
 
     public new RepositoryMappingElement this[
@@ -57,23 +57,23 @@ namespace IncuBird.Infrastructure.Repositories.Configuration {
   }
 
   public sealed class RepositoryMappingElement : ConfigurationElement {
-    [ConfigurationProperty("interfaceShortTypeName", IsKey = true, IsRequired = true)]
+    [ConfigurationProperty(RepositoryMappingConstants.InterfaceShortTypeNameAttributeName, IsKey = true, IsRequired = true)]
     public string InterfaceShortTypeName {
-      get { return (string) this["interfaceShortTypeName"]; }
-      set { this["interfaceShortTypeName"] = value; }
+      get { return (string) this[RepositoryMappingConstants.InterfaceShortTypeNameAttributeName]; }
+      set { this[RepositoryMappingConstants.InterfaceShortTypeNameAttributeName] = value; }
     }
 
-    [ConfigurationProperty("repositoryFullTypeName", IsRequired = true)]
+    [ConfigurationProperty(RepositoryMappingConstants.RepositoryFullTypeNameAttributeName, IsRequired = true)]
     public string RepositoryFullTypeName {
-      get { return (string) this["repositoryFullTypeName"]; }
-      set { this["repositoryFullTypeName"] = value; }
+      get { return (string) this[RepositoryMappingConstants.RepositoryFullTypeNameAttributeName]; }
+      set { this[RepositoryMappingConstants.RepositoryFullTypeNameAttributeName] = value; }
     }
   }
 
   public class RepositorySettings : ConfigurationSection {
-    [ConfigurationProperty("repositoryMappings", IsDefaultCollection = true)]
+    [ConfigurationProperty(RepositoryMappingConstants.ConfigurationPropertyName, IsDefaultCollection = true)]
     public RepositoryMappingCollection RepositoryMappings {
-      get { return (RepositoryMappingCollection) this["repositoryMappings"]; }
+      get { return (RepositoryMappingCollection) this[RepositoryMappingConstants.ConfigurationPropertyName]; }
     }
   }
 }
